@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SkinTool : MonoBehaviour {
+    void Start() {
+
+    }
+
+    void Update() {
+
+    }
+}

@@ -1,0 +1,56 @@
+using System;
+using System.Diagnostics;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.UI;
+using UnityEngine.Rendering;
+using UnityEngine.SceneManagement;
+using UnityEngine.Serialization;
+using UnityEngine.UI;
+using LorroRa.SceneManagement;
+using LorroRa.Scripts.Data;
+using LorroRa.Scripts.Dev_Menu;
+using LorroRa.Utilities;
+using Debug = UnityEngine.Debug;
+using Random = UnityEngine.Random;
+
+namespace LorroRa.Scripts.Utilities
+{
+  public interface ICallOnceFirst
+  {
+    void CallOnceFirst();
+  }
+
+  public interface IResettable
+  {
+    void Reset();
+  }
+
+  /// <summary>
+  /// Unity serializes enums by their integer value, so add new members at the end to keep saved
+  /// references pointing at the same entry.
+  /// </summary>
+  public enum XRReferenceType
+  {
+    Headset,
+    LeftController,
+    RightController,
+    EyeGaze,
+    RigRoot,
+    RecenterTarget,
+  }
+
+}
+
+namespace LorroRa.Utilities
+{
+
+  public enum LogLevel
+  {
+    Log,
+    Warning,
+    Error,
+  }
+
+}
