@@ -26,6 +26,12 @@ namespace LorroRa.Tests.Play
             Assert.Contains("Level1Best: 0:00.6", after);
             Assert.Contains("Level1Collectibles: 1/2", after);
             Assert.Contains("Level2Best: -:--.---", after);
+
+            // The transition lives under the persistent APS: a second visit waits the same way.
+            Run("click Level2Button");
+            Assert.False(Object("Level2Button").GetComponent<Button>().interactable);
+            Assert.Contains("scene Menu", Run("frames 1", "screen"));
+            Assert.Contains("scene Level2", Run("frames 60", "screen"));
         }
     }
 }

@@ -52,6 +52,11 @@ namespace LorroRa.Tests.Play
         [Fact]
         public void MoveObjectToHmdTakesTheHeadsetPoseWithoutRoll()
         {
+            // Before any recenter, the kept offset (none yet) leaves the rig unturned.
+            AssertTurned(new Vector3(10f, 30f, 20f), Object("Headset").transform);
+            Run("call HmdMarker.MoveObjectToHmd.MoveToHmd");
+            AssertTurned(new Vector3(10f, 30f, 0f), Object("HmdMarker").transform);
+
             Run("click RecenterFeetButton", "set Headset.Transform.localRotation 10,75,20", "call HmdMarker.MoveObjectToHmd.MoveToHmd");
             AssertNear(Object("Headset").transform.position, Object("HmdMarker").transform.position);
             AssertTurned(new Vector3(10f, 45f, 0f), Object("HmdMarker").transform);

@@ -25,7 +25,7 @@ namespace UnityEngine
         public Quaternion localRotation
         {
             get { return _localRotation; }
-            set { _localRotation = value; }
+            set { _localRotation = OrIdentity(value); }
         }
 
         public Vector3 localScale
@@ -43,7 +43,13 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
-            set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
+            set { _localRotation = _parent == null ? OrIdentity(value) : Quaternion.Inverse(_parent.rotation) * OrIdentity(value); }
+        }
+
+        /// <summary>A rotation of all zeros (a default Quaternion) is taken as no rotation, as Unity does.</summary>
+        private static Quaternion OrIdentity(Quaternion value)
+        {
+            return value.Equals(default(Quaternion)) ? Quaternion.identity : value;
         }
 
         public Vector3 eulerAngles
