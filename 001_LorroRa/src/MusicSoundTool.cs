@@ -81,6 +81,8 @@ public class MusicSoundTool : MonoBehaviour, IAPSTool
 
     // How many collectibles are pending, to tell a pickup from a drop.
     private int _lastPendingCount;
+    // Set by Start, so a later OnEnable binds the scene again.
+    private bool _started;
 
     private void Awake()
     {
@@ -98,6 +100,11 @@ public class MusicSoundTool : MonoBehaviour, IAPSTool
     private void OnEnable()
     {
         SceneManager.sceneLoaded += OnSceneLoaded;
+        // Re-enabled after Start: OnDisable dropped the scene's tools, so they are bound again.
+        if (_started)
+        {
+            BindToScene(SceneManager.GetActiveScene());
+        }
     }
 
     private void OnDisable()
@@ -112,6 +119,7 @@ public class MusicSoundTool : MonoBehaviour, IAPSTool
         // Binds the scene that is already active; later single loads come through OnSceneLoaded.
         // Binding twice is harmless because BindToScene unbinds first.
         BindToScene(SceneManager.GetActiveScene());
+        _started = true;
     }
 
     private void OnSceneLoaded(Scene scene, LoadSceneMode mode)

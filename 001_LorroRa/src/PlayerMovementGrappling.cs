@@ -1,4 +1,5 @@
 using UnityEngine;
+using LorroRa;
 
 /// <summary>
 /// Mouvement FPS à base de Rigidbody : marche, course, saut, vue à la souris,
@@ -212,6 +213,11 @@ public class PlayerMovementGrappling : MonoBehaviour
 
     void HandleCursor()
     {
+        // A pause panel owns the cursor: Escape is its menu key, and its buttons take the clicks
+        // while it is open.
+        PausePanel pausePanel = APS.isActive ? APS.instance.GetTool<PausePanel>(true) : null;
+        if (pausePanel != null && (pausePanel.IsPaused || Input.GetKeyDown(KeyCode.Escape))) return;
+
         // Échap : libère le curseur (focus perdu)
         if (Input.GetKeyDown(KeyCode.Escape))
         {

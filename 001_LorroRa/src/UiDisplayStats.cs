@@ -24,7 +24,7 @@ public class UiDisplayStats : MonoBehaviour
 
         if (runResult != null)
         {
-            if (displayLevel != null)
+            if (displayLevel != null && runResult.Level != null)
             {
                 displayLevel.text = runResult.Level.LevelName;
             }

@@ -103,5 +103,23 @@ namespace LorroRa.Tests.Play
             Run("key Mouse0 down", "frames 1");
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         }
+
+        [Fact]
+        public void WithTheLevelsPausePanelAClickWhilePausedLeavesTheCursorFree()
+        {
+            Run("object PausePanel", "active PausePanel false", "add PausePanel PausePanel", "add PausePanel InputActionManager",
+                "set PausePanel.InputActionManager.m_ActionAssets @UiActions", "object PauseMenu PausePanel",
+                "object ContinueButton PauseMenu", "add ContinueButton Button", "object RestartButton PauseMenu",
+                "add RestartButton Button", "object MenuButton PauseMenu", "add MenuButton Button",
+                "set PausePanel.PausePanel.callKeyMenu @Menu", "set PausePanel.PausePanel.pauseMenuUI @PauseMenu",
+                "set PausePanel.PausePanel.continueButton @ContinueButton", "set PausePanel.PausePanel.restartButton @RestartButton",
+                "set PausePanel.PausePanel.menuButton @MenuButton", "active PausePanel true", "frames 2");
+
+            // The Menu action is bound to Escape: a press is both.
+            Run("press Menu", "key Escape down", "frames 1", "release Menu", "key Escape up", "key Mouse0 down", "frames 1",
+                "key Mouse0 up", "mouse 100 0", "frames 1");
+            Assert.Equal(CursorLockMode.None, Cursor.lockState);
+            Assert.Equal(0f, Object("PlayerCamera").transform.eulerAngles.y, 0.1f);
+        }
     }
 }

@@ -14,5 +14,16 @@ namespace LorroRa.Tests.Play
             Assert.Contains("StatsLevel: Level 2", end);
             Assert.Equal(1, APS.instance.LevelDataSystem.Progress.Get("level2").completionCount);
         }
+
+        [Fact]
+        public void ALevelMissingFromTheCatalogStillEndsOnItsStats()
+        {
+            string end = Run("scene Assets/Scenes/Other.unity scenes/level.txt", "load Assets/Scenes/Other.unity", "frames 2",
+                "call LevelTools.DevFinishLevelNow.FinishLevelNow", "frames 2", "screen");
+            Assert.Contains("scene End", end);
+            Assert.Contains("StatsClocks: 0", end);
+            Assert.Contains("StatsCollectibles: 0/2", end);
+            Assert.DoesNotContain("StatsTimeToBeat:", end);
+        }
     }
 }
