@@ -43,10 +43,20 @@ namespace LorroRa.Tests.Play
         }
 
         [Fact]
-        public void RecenterFeetPutsTheRigOnTheTargetHeightUnderTheHead()
+        public void AHeadRecenterOutsideTheTargetIsKeptByTheNextLoad()
         {
-            Run("click RecenterFeetButton");
+            // As in a scene without the offset keeper: the rig is not under the target.
+            Object("XRRig").transform.SetParent(null, true);
+            Run("click RecenterHeadButton", "load " + Vr, "frames 2");
+            AssertNear(Target, Object("Headset").transform.position);
+        }
+
+        [Fact]
+        public void RecenterFeetPutsTheRigOnTheTargetHeightUnderTheHeadFacingTheTarget()
+        {
+            Run("set RecenterTarget.Transform.rotation 0,90,0", "click RecenterFeetButton");
             AssertNear(new Vector3(Target.x, Target.y + 1.6f, Target.z), Object("Headset").transform.position);
+            AssertTurned(new Vector3(10f, 90f, 20f), Object("Headset").transform);
         }
 
         [Fact]
@@ -76,7 +86,7 @@ namespace LorroRa.Tests.Play
         public void EnvToolLoadsTheEnvironmentAdditivelyOnlyWhenAsked()
         {
             Assert.Null(Object("EnvGround"));
-            Run("set EnvTool.EnvTool.useEnvironment true", "load " + Vr, "frames 2");
+            Run("set EnvTool.EnvTool.useEnvironment true", "load " + Vr, "frames 3");
             Assert.Equal("Assets/Scenes/Lab/Env.unity", SceneManager.GetActiveScene().path);
             Assert.True(SceneManager.GetSceneByPath(Vr).isLoaded);
             Assert.NotNull(Object("EnvGround"));

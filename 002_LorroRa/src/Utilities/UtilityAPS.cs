@@ -4,15 +4,15 @@ using UnityEngine;
 namespace LorroRa.Utilities
 {
     /// <summary>
-    /// Static entry points that forward reset and debug-mode calls to the APS singleton.
+    /// Entry points that forward reset and debug-mode calls to the APS singleton.
     /// </summary>
     public class UtilityAPS : MonoBehaviour
     {
         [ContextMenu("ResetAllTools")]
-        public static void ResetAllTools() => Singleton<APS>.instance.ResetAllTools();
+        public void ResetAllTools() => Singleton<APS>.instance.ResetAllTools();
 
         [ContextMenu("ToggleDebugMode")]
-        public static void ToggleDebugMode() => Singleton<APS>.instance.ToggleDebugMode();
+        public void ToggleDebugMode() => Singleton<APS>.instance.ToggleDebugMode();
 
         public static void SetDebugMode(bool value) => Singleton<APS>.instance.DebugMode = value;
     }

@@ -217,13 +217,16 @@ namespace UnityEngine.SceneManagement
             _pending.Add((sceneBuildIndex, mode));
         }
 
-        /// <summary>Performs the loads asked for during the frame (called at its end).</summary>
+        /// <summary>
+        /// Performs the loads asked for during the frame (called at its end); a load asked while
+        /// these scenes wake waits for the next frame.
+        /// </summary>
         internal static void ProcessLoads()
         {
-            while (_pending.Count > 0)
+            var loads = _pending.ToArray();
+            _pending.Clear();
+            foreach (var (index, mode) in loads)
             {
-                var (index, mode) = _pending[0];
-                _pending.RemoveAt(0);
                 if (mode == LoadSceneMode.Single)
                 {
                     foreach (SceneData old in _loaded.ToArray())

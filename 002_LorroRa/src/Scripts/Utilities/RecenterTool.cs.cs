@@ -28,6 +28,10 @@ namespace LorroRa.Scripts.Utilities
         [ContextMenu("Recenter VR Head to Target")]
         public void RecenterHeadToTarget()
         {
+            // Parented as for the feet, so the saved local pose is relative to the target, where
+            // ApplyOffset puts it back.
+            xrRig.SetParent(targetPosition, true);
+
             // Yaw comes first because rotating the rig moves the head, so the offset below must be
             // measured afterwards.
             ApplyYRotationToRig();
@@ -54,7 +58,7 @@ namespace LorroRa.Scripts.Utilities
             // 1. Parent the XR Rig to the Target
             xrRig.SetParent(targetPosition, true);
 
-            // Done after parenting, so the rig's localRotation is relative to the target.
+            // Done after parenting; the rig's world yaw is set, so the target's yaw counts once.
             ApplyYRotationToRig();
 
             // 2. Calculate Horizontal Correction (ignoring Y axis)
@@ -79,9 +83,9 @@ namespace LorroRa.Scripts.Utilities
         {
             // Target yaw minus head yaw, e.g. target 90 and head 30 give the rig 60, so rig and
             // head yaw add back up to 90.
-            float targetYaw = targetPosition.localRotation.eulerAngles.y;
+            float targetYaw = targetPosition.rotation.eulerAngles.y;
             float headYaw = headset.localRotation.eulerAngles.y;
-            xrRig.localRotation = Quaternion.Euler(0, targetYaw - headYaw, 0);
+            xrRig.rotation = Quaternion.Euler(0, targetYaw - headYaw, 0);
         }
 
         /// <summary>

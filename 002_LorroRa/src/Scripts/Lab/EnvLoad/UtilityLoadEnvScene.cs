@@ -39,7 +39,11 @@ namespace LorroRa.Scripts.Lab.EnvLoad
 
         IEnumerator SetSceneAsActive()
         {
-            yield return new WaitForEndOfFrame();
+            // The additive load completes on a later frame, so this waits until the scene is loaded.
+            while (!SceneManager.GetSceneByPath(sceneToAdditivelyLoad.ScenePath).isLoaded)
+            {
+                yield return null;
+            }
             // The scene is found by its path, so it must match the SceneReference. Once it is
             // active, new objects are created in it and its lighting settings apply.
             SceneManager.SetActiveScene(SceneManager.GetSceneByPath(sceneToAdditivelyLoad.ScenePath));
