@@ -167,10 +167,10 @@ namespace LorroRa
         public void WaitForTool<T>(Action<T> onToolReady) where T : class, IAPSTool
         {
             // Check if the registry exists
-            var registry = GetTool<T>(true);
-            if (registry != null)
+            var registered = GetTool<T>(true);
+            if (registered != null)
             {
-                onToolReady?.Invoke(registry);
+                onToolReady?.Invoke(registered);
                 return;
             }
 
@@ -215,14 +215,14 @@ namespace LorroRa
             MonoBehaviour[] childList = GetComponentsInChildren<MonoBehaviour>(true);
             foreach (MonoBehaviour child in childList)
             {
-                if (child is IAPSTool aPSTool)
+                if (child is IAPSTool apsTool)
                 {
-                    RegisterTool(aPSTool, false);
+                    RegisterTool(apsTool, false);
                     // Runs for every tool found, even one that RegisterTool ignored as a
                     // duplicate.
-                    if (child is ICallOnceFirst coItem)
+                    if (child is ICallOnceFirst callOnceFirst)
                     {
-                        coItem.CallOnceFirst();
+                        callOnceFirst.CallOnceFirst();
                     }
                 }
             }

@@ -19,12 +19,12 @@ namespace LorroRa
         void Update()
         {
             // Throws if either action property has no action assigned.
-            float trggrVal = triggerValue.action.ReadValue<float>();
+            float triggerVal = triggerValue.action.ReadValue<float>();
             float gripVal = gripValue.action.ReadValue<float>();
 
             // Names must match float parameters in the Animator controller, or the values are not
             // applied.
-            handAnimator.SetFloat("Trigger", trggrVal);
+            handAnimator.SetFloat("Trigger", triggerVal);
             handAnimator.SetFloat("Grip", gripVal);
         }
     }

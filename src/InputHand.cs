@@ -19,8 +19,8 @@ namespace LorroRa
         void Update()
         {
             // Logs two console lines every frame while enabled.
-            float trggrVal = testActionValue.action.ReadValue<float>();
-            Debug.Log("InputHand Value: " + trggrVal.ToString());
+            float triggerVal = testActionValue.action.ReadValue<float>();
+            Debug.Log("InputHand Value: " + triggerVal.ToString());
 
             // IsPressed stays true for the whole hold, not only the frame of the press.
             bool pressButton = testActionButton.action.IsPressed();

@@ -33,8 +33,8 @@ public class LevelLogicTool : MonoBehaviour, IAPSTool
     {
         APS.instance.RegisterTool(this, false);
 
-        var level = APS.instance.LevelDataSystem;
-        if (level.currentlyLoadedLevel == null && !level.TryFindLevel(gameObject.scene))
+        var levels = APS.instance.LevelDataSystem;
+        if (levels.currentlyLoadedLevel == null && !levels.TryFindLevel(gameObject.scene))
             Debug.LogError("Scene level not in APS scene list! Things may break after level end!", this);
     }
 

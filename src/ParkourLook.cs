@@ -37,11 +37,11 @@ public class ParkourLook : MonoBehaviour
 
     private void Start()
     {
-        APS APS = APS.instance;
+        APS aps = APS.instance;
 
-        APS.GetTool<MouseLockTool>().SetCursorLock(true);
+        aps.GetTool<MouseLockTool>().SetCursorLock(true);
 
-        _optionsTool = APS.GetTool<OptionsTool>();
+        _optionsTool = aps.GetTool<OptionsTool>();
     }
 
     /// <summary>Called by the motor each frame to apply the look input.</summary>
