@@ -200,7 +200,7 @@ public static class GhostSerializer
                 }
 
                 ulong rawBonus = ReadVarUInt(r);
-                if (rawBonus > (ulong)MaxBonusEvents)
+                if (rawBonus > MaxBonusEvents)
                 {
                     return Fail("bad bonus event count");
                 }
@@ -259,7 +259,7 @@ public static class GhostSerializer
                     }
                     // At 4 bytes per sample at least, a large count in a short file fails here
                     // instead of allocating.
-                    if ((long)(count * (ulong)MinBytesPerSample) > ms.Length - ms.Position)
+                    if ((long)(count * MinBytesPerSample) > ms.Length - ms.Position)
                     {
                         return Fail("truncated file");
                     }

@@ -29,7 +29,7 @@ namespace LorroRa.SceneManagement
       // Rounds to whole milliseconds before splitting, so 72.347 gives 72347 ms, which is 1
       // minute, 12 s and 347 ms. A value like 59.9996 becomes 60000 ms and prints "1:00.000"
       // instead of "0:60.000".
-      long totalMs = (long)System.Math.Round(System.Math.Abs((double)seconds) * 1000.0, System.MidpointRounding.AwayFromZero);
+      long totalMs = (long)System.Math.Round(System.Math.Abs(seconds) * 1000.0, System.MidpointRounding.AwayFromZero);
       // The minus sign is added only when something nonzero is left after rounding, so -0.0004
       // prints "0:00.000" rather than "-0:00.000".
       string sign = seconds < 0f && totalMs > 0 ? "-" : "";

@@ -22,7 +22,7 @@ namespace LorroRa.Utilities
             if (timer >= updateInterval)
             {
                 // Calculate FPS based on the timer interval, not just 1.0f, a bit better DT;
-                int fps = Mathf.RoundToInt((float)frameCount / timer);
+                int fps = Mathf.RoundToInt(frameCount / timer);
 
                 fpsText.text = fps.ToString();
 
