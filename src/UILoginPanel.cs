@@ -47,10 +47,9 @@ public class UILoginPanel : MonoBehaviour {
     #region Logic
 
     void OnSubmit() {
-        string uiInputText = uiInputField.text;
         // A rejected name raises no event, so the field keeps the typed text. An accepted one is
         // rewritten with the sanitized form through UpdateConnectionUI.
-        _onlineProfile.ChangeUserName(uiInputText);
+        _onlineProfile.ChangeUserName(uiInputField.text);
     }
 
     private IEnumerator CheckServerStatusCoroutine() {

@@ -66,7 +66,7 @@ namespace LorroRa.SceneManagement
             }
 
             // Version and timestamp are set on every write, so each saved file carries them.
-            data.version = 1;
+            data.version = LevelSaveData.CurrentVersion;
             data.lastSavedUtc = DateTime.UtcNow.ToString("o");
             // The cache is updated before the write, so memory keeps the new values even if the
             // disk write fails.
