@@ -70,7 +70,7 @@ namespace LorroRa
 
         private void OnSpill(float tilt)
         {
-            Debug.Log($"TiltSpillWatcher: tilt {tilt:F1}° exceeded {tiltThreshold}°, spilling.");
+            Debug.Log($"CoffeQuit: tilt {tilt:F1}° exceeded {tiltThreshold}°, spilling.");
 
             if (spillClip != null)
             {

@@ -212,7 +212,7 @@ public class GhostReplayerTool : MonoBehaviour, IAPSTool
 
     // ------------------------------------------------------------ public API
 
-    /// <summary>Shows a leaderboard ghost above the car. rank 1, 2 or 3. ghostData is the saved ghost file.</summary>
+    /// <summary>Shows a leaderboard ghost. rank 1, 2 or 3. ghostData is the saved ghost file.</summary>
     public bool SetLeaderboardGhost(int rank, byte[] ghostData, string playerName = null)
     {
         if (rank < 1 || rank > 3)

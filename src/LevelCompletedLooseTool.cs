@@ -18,7 +18,7 @@ public class LevelCompletedLooseTool : MonoBehaviour, IAPSTool
 
     void Awake()
     {
-        //register this class to the apm
+        //register this class to the APS
         Welradex.Singleton<APS>.instance.RegisterTool(this);
 
         // hide Loose ui

@@ -17,7 +17,7 @@ public class LevelCompletedWinTool : MonoBehaviour, IAPSTool
 
     void Awake()
     {
-        //register this class to the apm
+        //register this class to the APS
         Welradex.Singleton<APS>.instance.RegisterTool(this);
 
         // hide Win ui

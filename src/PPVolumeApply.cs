@@ -33,7 +33,7 @@ public class PPVolumeApply : MonoBehaviour
         _options = APS.instance != null ? APS.instance.GetTool<OptionsTool>() : null;
         if (_options == null)
         {
-            Debug.LogError("[OptionsTool not found.", this);
+            Debug.LogError("[PPVolumeApply] OptionsTool not found.", this);
             enabled = false;
             return;
         }
