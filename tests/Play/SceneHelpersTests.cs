@@ -10,7 +10,7 @@ using Xunit;
 namespace LorroRa.Tests.Play
 {
     /// <summary>
-    /// The scene helpers of 002 Utilities as play/scenes/helpers.txt wires them, and BoolTimer.
+    /// The scene helpers of LorroRa.Utilities as play/scenes/helpers.txt wires them, and BoolTimer.
     /// </summary>
     public class SceneHelpersTests : PlayTest
     {
