@@ -17,7 +17,7 @@ public class GhostRecorderTool : MonoBehaviour, IAPSTool
     [SerializeField] [Range(5, 60)] int samplesPerSecond = 15;
 
     [Tooltip("Position precision in meters. 0.01 = 1 cm.")]
-    [SerializeField] [Range(0.001f, 0.1f)] float positionPrecision = 0.01f;
+    [SerializeField] [Range(0.001f, 0.1f)] float positionPrecision = GhostSerializer.DefaultPositionStep;
 
     [Header("Teleport detection (backup for teleports that bypass RespawnPlayer)")]
     [SerializeField] float teleportMinDistance = 3f;
